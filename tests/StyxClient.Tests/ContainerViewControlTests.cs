@@ -114,7 +114,7 @@ namespace Styx.Tests
         public void Failures_ShowTheResourceTexts_AndLeaveExportDisabled()
         {
             byte[] tampered = File.ReadAllBytes(TestData.PathOf("utf8.p7s"));
-            tampered[Array.IndexOf(tampered, Encoding.UTF8.GetBytes("П")[1])] ^= 1;
+            tampered[BitConverter.ToString(tampered).IndexOf(BitConverter.ToString(Encoding.UTF8.GetBytes("Привет"))) / 3] ^= 1;
             ContainerViewControl view;
             using (var form = Host(out view))
             using (var boxes = new ModalBoxes(ModalBoxes.Press("OK")))

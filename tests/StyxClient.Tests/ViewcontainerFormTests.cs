@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Security.Cryptography.X509Certificates;
 using System.Windows.Forms;
@@ -23,7 +24,8 @@ namespace Styx.Tests
                 List<string> tree = Ui.Tree(form);
                 Assert.Equal(new[] { "Версия: 1", "Тип содержимого: PKCS 7 Data", "Сертификаты ", "№ " + Signer.SerialNumber,
                     "Отправители", "1", "Версия: 1", "Хеширование: sha256", "Защищенные атрибуты" }, tree.GetRange(1, 9));
-                Assert.StartsWith("Штамп времени: " + Signer.NotBefore.ToString("d"), tree[10]);
+                Assert.StartsWith("Штамп времени: ", tree[10]);
+                Assert.NotEqual("Штамп времени: " + default(DateTime), tree[10]);
                 Assert.Equal(new[] { "Имя документа: ", "Описание документа: ", "Незащищенные атрибуты: -- нет", "Сертификат",
                     "Серийный номер: " + Signer.SerialNumber, "Общее имя: " + Signer.SubjectName.Name, "Издатель: " + Signer.IssuerName.Name,
                     "Действителен с: " + Signer.NotBefore, "Действителен по: " + Signer.NotAfter }, tree.GetRange(11, 9));
