@@ -687,9 +687,9 @@ namespace Styx.Controls.ContainerView
                     return null;
 
                 _recColl = _envcms.RecipientInfos;
-                // Only the first recipient is tried. With no recipients the index throws, and the
-                // catch below turns that into an error box and a null result.
-                _envcms.Decrypt(_envcms.RecipientInfos[0]);
+                // Every recipient is tried. With none that the user's key opens, the catch below
+                // turns that into an error box and a null result.
+                _envcms.Decrypt();
 
                 // Encode message to include decrypted content.
                 return _envcms.Encode();
@@ -792,10 +792,9 @@ namespace Styx.Controls.ContainerView
                 // the Tag refers to _certColl.
                 if (_certColl.Count > 0)
                 {
-                    // Maps sender i to a certificate counted from the end of the collection. With
-                    // 3 certificates and 2 senders, sender 0 gets Tag 1 and sender 1 gets Tag 2.
-                    // The context menu handlers read _certColl at this index.
-                    cmsSenderSigCertNode[i].Tag = i + (_certColl.Count - _senderColl.Count);
+                    // The index of the sender's own certificate in _certColl, whatever the order of
+                    // the certificates. The context menu handlers read _certColl at this index.
+                    cmsSenderSigCertNode[i].Tag = _certColl.IndexOf(_senderColl[i].Certificate);
 
                     cmsSenderSigCertSerialNode[i] = new TreeNode("Серийный номер: " + _senderColl[i].Certificate.SerialNumber);
                     cmsSenderSigCertNode[i].Nodes.Add(cmsSenderSigCertSerialNode[i]);
@@ -846,86 +845,97 @@ namespace Styx.Controls.ContainerView
             }
 
             twContainer.BeginUpdate();
-            twContainer.Nodes.Clear();
-            twContainer.Nodes.Add(new TreeNode("Зашифрованный конверт: " + Path.GetFileName(_containerName)));
-
-            //Version
-            twContainer.Nodes[0].Nodes.Add(new TreeNode("Версия: " + _envcms.Version));
-
-            //Encryption Algorithm
-            count += 1;
-            twContainer.Nodes[0].Nodes.Add(new TreeNode("Алгоритм шифрования: " +
-                                                        _envcms.ContentEncryptionAlgorithm.Oid.FriendlyName));
-
-            //Encryption key length
-            count += 1;
-            twContainer.Nodes[0].Nodes.Add(new TreeNode("Длина ключа шифрования: " +
-                                                        _envcms.ContentEncryptionAlgorithm.KeyLength));
-
-            //Unprotected attributes
-            count += 1;
-            if (_envcms.UnprotectedAttributes.Count == 0)
+            // EndUpdate runs even when filling fails, so the tree keeps redrawing.
+            try
             {
-                twContainer.Nodes[0].Nodes.Add(new TreeNode("Незащищенные атрибуты: -- нет"));
-            }
+                twContainer.Nodes.Clear();
+                twContainer.Nodes.Add(new TreeNode("Зашифрованный конверт: " + Path.GetFileName(_containerName)));
 
-            //Recipients
-            count += 1;
-            // A null and an empty recipient collection both show the "none" node. In the null case
-            // the node arrays stay null and are never touched.
-            if (_recColl == null || _recColl.Count == 0)
-            {
-                twContainer.Nodes[0].Nodes.Add(new TreeNode("Получатели: --нет"));
-            }
-            else
-            {
-                twContainer.Nodes[0].Nodes.Add(new TreeNode("Получатели"));
-                for (int i = 0; i < _recColl.Count; i++)
+                //Version
+                twContainer.Nodes[0].Nodes.Add(new TreeNode("Версия: " + _envcms.Version));
+
+                //Encryption Algorithm
+                count += 1;
+                twContainer.Nodes[0].Nodes.Add(new TreeNode("Алгоритм шифрования: " +
+                                                            _envcms.ContentEncryptionAlgorithm.Oid.FriendlyName));
+
+                //Encryption key length
+                count += 1;
+                twContainer.Nodes[0].Nodes.Add(new TreeNode("Длина ключа шифрования: " +
+                                                            _envcms.ContentEncryptionAlgorithm.KeyLength));
+
+                //Unprotected attributes
+                if (_envcms.UnprotectedAttributes.Count == 0)
                 {
-                    int childnode = 0;
-                    cmsRecNode[i] = new TreeNode((i + 1).ToString());
-                    // With no unprotected attributes the children are version 0, algorithm 1, key
-                    // length 2 and unprotected attributes 3, so count, now 4, points at the
-                    // recipients node.
-                    twContainer.Nodes[0].Nodes[count].Nodes.Add(cmsRecNode[i]);
-
-                    //Version
-                    cmsRecVersionNode[i] = new TreeNode("Версия: " + _recColl[i].Version);
-                    twContainer.Nodes[0].Nodes[count].Nodes[i].Nodes.Add(cmsRecVersionNode[i]);
-
-                    childnode += 1;
-                    cmsRecIssuerKeySerNode[i] = new TreeNode("Параметры получателя:");
-                    twContainer.Nodes[0].Nodes[count].Nodes[i].Nodes.Add(cmsRecIssuerKeySerNode[i]);
-
-                    // The cast expects an issuer-and-serial identifier, and any other kind throws
-                    // here. This runs inside the try in DecryptMsg, so the error is shown and
-                    // decryption does not start.
-                    var iss = (X509IssuerSerial)_recColl[i].RecipientIdentifier.Value;
-                    cmsRecIssuerNode[i] = new TreeNode("Издатель сертификата: " + iss.IssuerName);
-                    // childnode is 1 here, the parameters node added after the version node.
-                    twContainer.Nodes[0].Nodes[count].Nodes[i].Nodes[childnode].Nodes.Add(cmsRecIssuerNode[i]);
-
-                    cmsRecSerialNode[i] = new TreeNode("Серийный номер сертификата: " + iss.SerialNumber);
-                    twContainer.Nodes[0].Nodes[count].Nodes[i].Nodes[childnode].Nodes.Add(cmsRecSerialNode[i]);
-
-                    childnode += 1;
-                    cmsRecProtTypeNode[i] = new TreeNode("Тип протокола: " + _recColl[i].Type);
-                    twContainer.Nodes[0].Nodes[count].Nodes[i].Nodes.Add(cmsRecProtTypeNode[i]);
-
-                    childnode += 1;
-                    // The encrypted key is shown as base64 text.
-                    cmsRecEncKeyNode[i] = new TreeNode("Ключ шифрования: " +
-                                                       Convert.ToBase64String(_recColl[i].EncryptedKey));
-                    twContainer.Nodes[0].Nodes[count].Nodes[i].Nodes.Add(cmsRecEncKeyNode[i]);
-
-                    childnode += 1;
-                    cmsRecEncrAlgNode[i] = new TreeNode("Алгоритм защиты ключа: " +
-                                                        _recColl[i].KeyEncryptionAlgorithm.Oid.FriendlyName);
-                    twContainer.Nodes[0].Nodes[count].Nodes[i].Nodes.Add(cmsRecEncrAlgNode[i]);
+                    count += 1;
+                    twContainer.Nodes[0].Nodes.Add(new TreeNode("Незащищенные атрибуты: -- нет"));
                 }
+
+                //Recipients
+                count += 1;
+                // A null and an empty recipient collection both show the "none" node. In the null case
+                // the node arrays stay null and are never touched.
+                if (_recColl == null || _recColl.Count == 0)
+                {
+                    twContainer.Nodes[0].Nodes.Add(new TreeNode("Получатели: --нет"));
+                }
+                else
+                {
+                    twContainer.Nodes[0].Nodes.Add(new TreeNode("Получатели"));
+                    for (int i = 0; i < _recColl.Count; i++)
+                    {
+                        int childnode = 0;
+                        cmsRecNode[i] = new TreeNode((i + 1).ToString());
+                        // The children are version 0, algorithm 1, key length 2 and, only when there
+                        // are none, unprotected attributes 3, so count points at the recipients node.
+                        twContainer.Nodes[0].Nodes[count].Nodes.Add(cmsRecNode[i]);
+
+                        //Version
+                        cmsRecVersionNode[i] = new TreeNode("Версия: " + _recColl[i].Version);
+                        twContainer.Nodes[0].Nodes[count].Nodes[i].Nodes.Add(cmsRecVersionNode[i]);
+
+                        childnode += 1;
+                        cmsRecIssuerKeySerNode[i] = new TreeNode("Параметры получателя:");
+                        twContainer.Nodes[0].Nodes[count].Nodes[i].Nodes.Add(cmsRecIssuerKeySerNode[i]);
+
+                        // An issuer-and-serial identifier shows the issuer and serial number; a subject
+                        // key identifier shows the key identifier.
+                        if (_recColl[i].RecipientIdentifier.Value is X509IssuerSerial)
+                        {
+                            var iss = (X509IssuerSerial)_recColl[i].RecipientIdentifier.Value;
+                            cmsRecIssuerNode[i] = new TreeNode("Издатель сертификата: " + iss.IssuerName);
+                            // childnode is 1 here, the parameters node added after the version node.
+                            twContainer.Nodes[0].Nodes[count].Nodes[i].Nodes[childnode].Nodes.Add(cmsRecIssuerNode[i]);
+
+                            cmsRecSerialNode[i] = new TreeNode("Серийный номер сертификата: " + iss.SerialNumber);
+                            twContainer.Nodes[0].Nodes[count].Nodes[i].Nodes[childnode].Nodes.Add(cmsRecSerialNode[i]);
+                        }
+                        else
+                            twContainer.Nodes[0].Nodes[count].Nodes[i].Nodes[childnode].Nodes.Add(
+                                new TreeNode("Идентификатор ключа: " + _recColl[i].RecipientIdentifier.Value));
+
+                        childnode += 1;
+                        cmsRecProtTypeNode[i] = new TreeNode("Тип протокола: " + _recColl[i].Type);
+                        twContainer.Nodes[0].Nodes[count].Nodes[i].Nodes.Add(cmsRecProtTypeNode[i]);
+
+                        childnode += 1;
+                        // The encrypted key is shown as base64 text.
+                        cmsRecEncKeyNode[i] = new TreeNode("Ключ шифрования: " +
+                                                           Convert.ToBase64String(_recColl[i].EncryptedKey));
+                        twContainer.Nodes[0].Nodes[count].Nodes[i].Nodes.Add(cmsRecEncKeyNode[i]);
+
+                        childnode += 1;
+                        cmsRecEncrAlgNode[i] = new TreeNode("Алгоритм защиты ключа: " +
+                                                            _recColl[i].KeyEncryptionAlgorithm.Oid.FriendlyName);
+                        twContainer.Nodes[0].Nodes[count].Nodes[i].Nodes.Add(cmsRecEncrAlgNode[i]);
+                    }
+                }
+                twContainer.ExpandAll();
             }
-            twContainer.ExpandAll();
-            twContainer.EndUpdate();
+            finally
+            {
+                twContainer.EndUpdate();
+            }
         } //Конец процедуры
 
 

@@ -112,14 +112,14 @@ namespace Styx.Crypto.Pkcs
         public void Decode(byte[] encodedMessage) { _cms.Decode(encodedMessage); }
         public byte[] Encode() { return _cms.Encode(); }
 
-        /// <summary>Decrypts with the key of the recipient's certificate in the current user's "My" store.</summary>
-        public void Decrypt(RecipientInfo recipientInfo)
+        /// <summary>Decrypts with the key of any recipient's certificate in the current user's "My" store.</summary>
+        public void Decrypt()
         {
             var store = new X509Store(StoreName.My, StoreLocation.CurrentUser);
             store.Open(OpenFlags.ReadOnly);
             try
             {
-                _cms.Decrypt(recipientInfo.Info, store.Certificates);
+                _cms.Decrypt(store.Certificates);
             }
             finally
             {

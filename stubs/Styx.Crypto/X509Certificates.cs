@@ -26,6 +26,11 @@ namespace Styx.Crypto.X509Certificates
 
         public int Count { get { return _certificates.Count; } }
         public X509Certificate2 this[int index] { get { return _certificates[index]; } }
+
+        public int IndexOf(Framework.X509Certificate2 certificate)
+        {
+            return _certificates.FindIndex(item => item.Equals(certificate));
+        }
     }
 
     public static class X509Certificate2UI

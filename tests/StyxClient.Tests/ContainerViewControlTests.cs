@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Security.Cryptography.Pkcs;
 using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using System.Windows.Forms;
@@ -46,6 +47,35 @@ namespace Styx.Tests
                 Assert.Equal("Контейнер: utf16.p7c", Ui.Tree(form)[0]);
                 Assert.Equal(1, view.Recipients.Count);
                 Assert.Equal(Content, view.Content);
+            }
+        }
+
+        [Fact]
+        public void Envelopes_WithUnprotectedAttributesOrSeveralRecipientsByKeyIdentifier_AreDecrypted()
+        {
+            var envelope = new EnvelopedCms(new ContentInfo(File.ReadAllBytes(TestData.PathOf("utf16.p7s"))));
+            envelope.UnprotectedAttributes.Add(new Pkcs9DocumentName("document"));
+            envelope.Encrypt(new CmsRecipient(Signer));
+            var trees = new List<List<string>>();
+            ContainerViewControl view;
+            using (var form = Host(out view))
+            using (var boxes = new ModalBoxes(box =>
+            {
+                trees.Add(Ui.Tree(form));
+                ModalBoxes.Click(box, Ui.All<Button>(box).Any(button => button.Text == "Yes") ? "Yes" : "OK");
+            }))
+            {
+                view.View(Convert.ToBase64String(envelope.Encode()), 1);
+                Assert.Equal(Content, view.Content);
+
+                view.View(TestData.PathOf("several.p7c"));
+                Assert.Equal(Content, view.Content);
+
+                Assert.Equal(new[] { Resource.MSG_GET_CMS, Resource.MSG_GET_CMS }, boxes.Texts);
+                Assert.Equal("Получатели", trees[0][4]);
+                string signerKey = ((X509SubjectKeyIdentifierExtension)Signer.Extensions["2.5.29.14"]).SubjectKeyIdentifier;
+                Assert.Equal(2, trees[1].Count(line => line.StartsWith("Идентификатор ключа: ")));
+                Assert.Contains("Идентификатор ключа: " + signerKey, trees[1]);
             }
         }
 
@@ -98,15 +128,18 @@ namespace Styx.Tests
         [Fact]
         public void PropertiesMenu_ShowsTheSignerCertificateDetails()
         {
-            string details = null;
+            var details = new List<string>();
             ContainerViewControl view;
             using (var form = Host(out view))
-            using (new ModalBoxes(window => { details = Ui.All<TextBox>(window).Single().Text; window.Close(); }))
+            using (new ModalBoxes(window => { details.Add(Ui.All<TextBox>(window).Single().Text); window.Close(); }))
             {
                 view.View(TestData.PathOf("utf16.p7s"));
                 Ui.CertificateMenu(form, "certContextMenuView");
+                view.View(TestData.PathOf("withca.p7s"));
+                Ui.CertificateMenu(form, "certContextMenuView");
 
-                Assert.Contains(Signer.SerialNumber, details);
+                Assert.Equal(2, details.Count);
+                Assert.All(details, text => Assert.Contains(Signer.SerialNumber, text));
             }
         }
 
