@@ -33,7 +33,7 @@ namespace Styx.Controls.ContainerView
         private static int _version = 0;
         private static SignerInfoCollection _senderColl = null;
         private static RecipientInfoCollection _recColl = null;
-        private static string _foid = "";
+        private static string _contentTypeName = "";
         private static string _oid = "";
         private static X509Certificate2Collection _certColl = null;
         private static SignedCms _signedcms = null;
@@ -43,7 +43,7 @@ namespace Styx.Controls.ContainerView
         private static DateTime[] _signdate;
         private static string[] _docname;
         private static string[] _docdescr;
-        private static int _tag = 0;
+        private static int _certIndex = 0;
 
         #region Входные свойства
 
@@ -311,7 +311,7 @@ namespace Styx.Controls.ContainerView
             this.Controls.Add(this.panel1);
             this.Name = "ContainerViewControl";
             this.Size = new Size(501, 491);
-            this.Load += new EventHandler(this.certificateViewUserControl_Load);
+            this.Load += new EventHandler(this.ContainerViewControl_Load);
             this.toolStrip1.ResumeLayout(false);
             this.toolStrip1.PerformLayout();
             this.splitContainer1.Panel1.ResumeLayout(false);
@@ -325,7 +325,7 @@ namespace Styx.Controls.ContainerView
 
         #endregion
 
-        private void certificateViewUserControl_Load(object sender, EventArgs e)
+        private void ContainerViewControl_Load(object sender, EventArgs e)
         {
 
         }
@@ -333,19 +333,19 @@ namespace Styx.Controls.ContainerView
         private void certContextMenuCheck_Click(object sender, EventArgs e)
         {
             // Uses the index stored by the last node click.
-            new formCheck(_certColl[_tag]).ShowDialog();
+            new formCheck(_certColl[_certIndex]).ShowDialog();
         }
 
         private void certContextMenuView_Click(object sender, EventArgs e)
         {
-            X509Certificate2UI.DisplayCertificate(_certColl[_tag]);
+            X509Certificate2UI.DisplayCertificate(_certColl[_certIndex]);
         }
 
         private void twContainer_NodeMouseClick(object sender, TreeNodeMouseClickEventArgs e)
         {
             // Stores the clicked node's Tag for the certificate menu. Convert.ToInt32 turns a
             // missing Tag (null) into 0, so clicking any node without a Tag sets the index to 0.
-            _tag = Convert.ToInt32(e.Node.Tag);
+            _certIndex = Convert.ToInt32(e.Node.Tag);
         }
 
         private void btExportContent_Click(object sender, EventArgs e)
@@ -462,10 +462,10 @@ namespace Styx.Controls.ContainerView
             // is caught below and shown as an error.
             try
             {
-                byte[] dstBytArray = Convert.FromBase64String(Container);
+                byte[] containerBytes = Convert.FromBase64String(Container);
                 if (Type == (int)CmsType.CmsSigned)
                 {
-                    if (!ViewSignedContainer(dstBytArray))
+                    if (!ViewSignedContainer(containerBytes))
                     {
                         btExportContent.Enabled = false;
                         return;
@@ -488,7 +488,7 @@ namespace Styx.Controls.ContainerView
                 else
                     if (Type == (int)CmsType.CmsEncrypted)
                     {
-                        if (!ViewEncryptedContainer(dstBytArray))
+                        if (!ViewEncryptedContainer(containerBytes))
                         {
                             btExportContent.Enabled = false;
                             return;
@@ -600,7 +600,7 @@ namespace Styx.Controls.ContainerView
                 // the new values while _content is cleared.
                 _senderColl = signedcms.SignerInfos;
                 _certColl = signedcms.Certificates;
-                _foid = signedcms.ContentInfo.ContentType.FriendlyName;
+                _contentTypeName = signedcms.ContentInfo.ContentType.FriendlyName;
                 _oid = signedcms.ContentInfo.ContentType.Value.ToString();
 
                 //Исходное содержимое контейнера
@@ -631,20 +631,20 @@ namespace Styx.Controls.ContainerView
                         // an earlier one.
                         if ((signedcms.SignerInfos[i].SignedAttributes[k].Values[0]) is Pkcs9SigningTime)  //штамп подписи времени
                         {
-                            var psigningTime = (Pkcs9SigningTime)signedcms.SignerInfos[i].SignedAttributes[k].Values[0];
-                            _signdate[i] = psigningTime.SigningTime;
+                            var signingTime = (Pkcs9SigningTime)signedcms.SignerInfos[i].SignedAttributes[k].Values[0];
+                            _signdate[i] = signingTime.SigningTime;
                         }
 
                         if ((signedcms.SignerInfos[i].SignedAttributes[k].Values[0]) is Pkcs9DocumentDescription)  //описание документа
                         {
-                            var pdocuemntDescr = (Pkcs9DocumentDescription)signedcms.SignerInfos[i].SignedAttributes[k].Values[0];
-                            _docdescr[i] = pdocuemntDescr.DocumentDescription;
+                            var documentDescription = (Pkcs9DocumentDescription)signedcms.SignerInfos[i].SignedAttributes[k].Values[0];
+                            _docdescr[i] = documentDescription.DocumentDescription;
                         }
 
                         if ((signedcms.SignerInfos[i].SignedAttributes[k].Values[0]) is Pkcs9DocumentName)  //имя документа
                         {
-                            var pdocuemntName = (Pkcs9DocumentName)signedcms.SignerInfos[i].SignedAttributes[k].Values[0];
-                            _docname[i] = pdocuemntName.DocumentName;
+                            var documentName = (Pkcs9DocumentName)signedcms.SignerInfos[i].SignedAttributes[k].Values[0];
+                            _docname[i] = documentName.DocumentName;
                         }
                     }
                 }
@@ -729,7 +729,7 @@ namespace Styx.Controls.ContainerView
             twContainer.Nodes.Clear();
             twContainer.Nodes.Add(new TreeNode("Контейнер: " + Path.GetFileName(_containerName)));
             twContainer.Nodes[0].Nodes.Add(new TreeNode("Версия: " + _version));
-            twContainer.Nodes[0].Nodes.Add(new TreeNode("Тип содержимого: " + _foid));
+            twContainer.Nodes[0].Nodes.Add(new TreeNode("Тип содержимого: " + _contentTypeName));
             twContainer.Nodes[0].Nodes.Add(new TreeNode("Сертификаты "));
             //Вывод серийных номеров сертификатов
             for (int i = 0; i < _certColl.Count; i++)
