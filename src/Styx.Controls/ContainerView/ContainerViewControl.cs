@@ -601,7 +601,7 @@ namespace Styx.Controls.ContainerView
                 _senderColl = signedcms.SignerInfos;
                 _certColl = signedcms.Certificates;
                 _contentTypeName = signedcms.ContentInfo.ContentType.FriendlyName;
-                _oid = signedcms.ContentInfo.ContentType.Value.ToString();
+                _oid = signedcms.ContentInfo.ContentType.Value;
 
                 //Исходное содержимое контейнера
                 _content = signedcms.ContentInfo.Content;
@@ -624,26 +624,21 @@ namespace Styx.Controls.ContainerView
                 {
                     for (int k = 0; k < signedcms.SignerInfos[i].SignedAttributes.Count; k++)   //заголовки атрибутов
                     {
-                        signedcms.SignerInfos[i].SignedAttributes[k].Values[0].GetType().ToString();
-
                         // Only the first value of each signed attribute is inspected. The three
                         // checks are independent, so a later attribute of the same type overwrites
                         // an earlier one.
-                        if ((signedcms.SignerInfos[i].SignedAttributes[k].Values[0]) is Pkcs9SigningTime)  //штамп подписи времени
+                        if (signedcms.SignerInfos[i].SignedAttributes[k].Values[0] is Pkcs9SigningTime signingTime)  //штамп подписи времени
                         {
-                            var signingTime = (Pkcs9SigningTime)signedcms.SignerInfos[i].SignedAttributes[k].Values[0];
                             _signdate[i] = signingTime.SigningTime;
                         }
 
-                        if ((signedcms.SignerInfos[i].SignedAttributes[k].Values[0]) is Pkcs9DocumentDescription)  //описание документа
+                        if (signedcms.SignerInfos[i].SignedAttributes[k].Values[0] is Pkcs9DocumentDescription documentDescription)  //описание документа
                         {
-                            var documentDescription = (Pkcs9DocumentDescription)signedcms.SignerInfos[i].SignedAttributes[k].Values[0];
                             _docdescr[i] = documentDescription.DocumentDescription;
                         }
 
-                        if ((signedcms.SignerInfos[i].SignedAttributes[k].Values[0]) is Pkcs9DocumentName)  //имя документа
+                        if (signedcms.SignerInfos[i].SignedAttributes[k].Values[0] is Pkcs9DocumentName documentName)  //имя документа
                         {
-                            var documentName = (Pkcs9DocumentName)signedcms.SignerInfos[i].SignedAttributes[k].Values[0];
                             _docname[i] = documentName.DocumentName;
                         }
                     }
@@ -900,9 +895,8 @@ namespace Styx.Controls.ContainerView
 
                         // An issuer-and-serial identifier shows the issuer and serial number; a subject
                         // key identifier shows the key identifier.
-                        if (_recColl[i].RecipientIdentifier.Value is X509IssuerSerial)
+                        if (_recColl[i].RecipientIdentifier.Value is X509IssuerSerial iss)
                         {
-                            var iss = (X509IssuerSerial)_recColl[i].RecipientIdentifier.Value;
                             cmsRecIssuerNode[i] = new TreeNode("Издатель сертификата: " + iss.IssuerName);
                             // childnode is 1 here, the parameters node added after the version node.
                             twContainer.Nodes[0].Nodes[count].Nodes[i].Nodes[childnode].Nodes.Add(cmsRecIssuerNode[i]);
