@@ -202,7 +202,6 @@ namespace Styx.AS.Client.Test
             this.PerformLayout();
         }
 
-        // btHashKey_Click
         private void btHashKey_Click(object sender, EventArgs e)
         {
             try
